@@ -339,10 +339,10 @@ namespace TORTERIO.CBox {
                             int nSegs = Convert.ToInt32(Math.Round(Math.Round((dThisSegLen / pSegDist), 0)));
                             double dThisSegStep = (Convert.ToDouble(dThisSegLen) / Convert.ToDouble(nSegs));
                             double dI = dThisSegStep;
-                            // Strict "<" keeps a cross line off the segment end, so no line is
-                            // doubled on the shared vertex; floating error can still let one land
-                            // just before the end, e.g. 5 steps of 0.46 summing to 2.2999.
-                            while (dI < dThisSegLen) {
+                            // Stopping half a step before the end keeps a cross line off the
+                            // segment end even when the steps add up to just under its length, so
+                            // each segment gets nSegs - 1 lines and none on a shared vertex.
+                            while (dI < (dThisSegLen - 0.5 * dThisSegStep)) {
                                 // GetPointAtDist takes the distance from the curve start, so the
                                 // offset inside this segment is added to the distance at the
                                 // segment's first vertex.

@@ -177,6 +177,23 @@ public class KabelTasseTests {
         Assert.False(((LayerTable)doc.TransactionManager.StartTransaction().GetObject(doc.Database.LayerTableId, OpenMode.ForRead)).Has("Lids"));
     }
 
+    // 3.2 / 0.5 rounds to 6 lids: 5 cross lines between them, none on the segment's ends
+    [Fact]
+    public void ExecuteFunction_StraightSegment_GetsLidLinesBetweenLidsOnly() {
+        Polyline pl;
+        Line ln;
+        Document doc = NewDrawing("0,0 3.2,0", out pl, out ln);
+        AcScriptObjects_USERSPECEVN_KabelTasse script = new AcScriptObjects_USERSPECEVN_KabelTasse();
+        script.OffsetType = "C";
+        bool bRet;
+        Run(script, doc, pl.Handle + "\n", out bRet);
+        Assert.True(bRet);
+        List<double> lstX = Entities(doc).Skip(6).Select(e => ((Line)e).StartPoint.X).ToList();
+        Assert.Equal(5, lstX.Count);
+        for (int i = 0; i < 5; i++) {
+            Assert.Equal((i + 1) * 3.2 / 6, lstX[i], 9);
+        }
+    }
     #endregion --------------------------------------------------------------------------Jobs
     #region --------------------------------------------------------------------------Rules
     [Fact]
