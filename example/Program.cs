@@ -64,12 +64,16 @@ namespace TORTERIO.CBox.Example {
                 if (sArg.Contains("=")) {
                     string sName = sArg.Substring(0, sArg.IndexOf('='));
                     PropertyDescriptor prop = TypeDescriptor.GetProperties(script)[sName];
+                    if (prop == null) {
+                        Console.Error.WriteLine("Unknown parameter: " + sName);
+                        continue;
+                    }
                     try {
                         prop.SetValue(script, prop.Converter.ConvertFromInvariantString(sArg.Substring(sName.Length + 1)));
                         Console.WriteLine(sName + " = " + prop.Converter.ConvertToInvariantString(prop.GetValue(script)));
                     }
                     catch (Exception ex1) {
-                        Console.Error.WriteLine(((prop == null) ? "Unknown parameter" : "Value not taken") + ": " + sArg + " " + ((prop == null) ? "" : ex1.Message));
+                        Console.Error.WriteLine("Value not taken: " + sArg + " " + ex1.Message);
                     }
                 }
             }
