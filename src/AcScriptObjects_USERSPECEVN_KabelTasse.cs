@@ -271,7 +271,7 @@ namespace TORTERIO.CBox {
                             // For L or R the middle path lies half way to the offset edge, e.g.
                             // width 0.2 to the right gives dOffset 0.2 and the middle path at 0.1.
                             // It is only used for placing cross lines and is never added to the
-                            // drawing.
+                            // drawing, so it is disposed once they are drawn.
                             DBObjectCollection dbObjCol = cvLine.GetOffsetCurves(0.5 * dOffset);
                             if (((dbObjCol) != null) && (dbObjCol.Count == 1)) {
                                 cvOriginMA = (Curve)dbObjCol[0];
@@ -364,6 +364,9 @@ namespace TORTERIO.CBox {
                                 dI = (dI + dThisSegStep);
                             }
                         }
+                    }
+                    if ((cvOriginMA != null) && (cvOriginMA != cvLine)) {
+                        cvOriginMA.Dispose();
                     }
                     // Any failure flag leaves the transaction uncommitted, so disposing it in
                     // finally discards every entity added so far.

@@ -150,8 +150,14 @@ namespace Autodesk.AutoCAD.DatabaseServices {
         }
     }
 
-    public class DBObject {
+    public class DBObject : IDisposable {
         internal Database pDatabase;
+
+        /// <summary>
+        /// The stand-in holds no native object, so there is nothing to release.
+        /// </summary>
+        public void Dispose() {
+        }
 
         public Handle Handle { get; internal set; }
         public ObjectId ObjectId {
