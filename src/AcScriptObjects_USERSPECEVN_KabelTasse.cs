@@ -132,7 +132,7 @@ namespace TORTERIO.CBox {
             'main function of CommandScript to control execution flow
             '***********************************************************/
             bool bRet = true;
-            ObjectId idPliLine2 = ObjectId.Null;
+            ObjectId idPLine = ObjectId.Null;
             if (bRet) {
                 // get input from the user
                 string sPrompt = "";
@@ -152,7 +152,7 @@ namespace TORTERIO.CBox {
                 // Only Polyline and Polyline2d, or classes derived from them, can be picked;
                 // cancel or an empty pick ends the command without touching the drawing.
                 if (((per != null) && (per.Status == PromptStatus.OK)) && per.ObjectId.IsValid) {
-                    idPliLine2 = per.ObjectId;
+                    idPLine = per.ObjectId;
                 } else {
                     if (CBoxBase.LanguageCodeShort.ToUpper().StartsWith("DE")) {
                         TORTERIO.TORTERIOAcadConn.TORTERIOAcConn.AcSendMessage("Kein Element ausgewählt");
@@ -177,7 +177,7 @@ namespace TORTERIO.CBox {
                     BlockTableRecord btr = TORTERIO.TORTERIOAcadConn.TORTERIOAcTools.getModelSpace(ref Trans1, ref AcDB, OpenMode.ForWrite);
                     // The picked curve is only read; it is neither changed nor moved to another
                     // layer.
-                    Curve cvLine = (Curve)Trans1.GetObject(idPliLine2, OpenMode.ForRead);
+                    Curve cvLine = (Curve)Trans1.GetObject(idPLine, OpenMode.ForRead);
                     double dOffset = pWidth;
                     string sOffsetType = pOffsetType;
                     // The sign of the offset decides the side: for GetOffsetCurves a negative
@@ -307,31 +307,31 @@ namespace TORTERIO.CBox {
                         Trans1.AddNewlyCreatedDBObject(ln2, true);
                         if (!String.IsNullOrEmpty(pLayer_SegLine.Trim())) {
                             AcDB = AcadDoc.Database;
-                            ObjectId idLayer2 = CBoxToolsCAD.createLayer(ref Trans1, ref AcDB, pLayer_SegLine.Trim());
-                            if (idLayer2.IsValid) {
-                                ln1.LayerId = idLayer2;
-                                ln2.LayerId = idLayer2;
+                            ObjectId idLayerSeg = CBoxToolsCAD.createLayer(ref Trans1, ref AcDB, pLayer_SegLine.Trim());
+                            if (idLayerSeg.IsValid) {
+                                ln1.LayerId = idLayerSeg;
+                                ln2.LayerId = idLayerSeg;
                             }
                         }
                     }
                     if (bRet) {
                         // now the segmentation(s) of 90-degree-lines
                         // we will do so on the middle path (or base path, if so)
-                        ObjectId idLayer3 = AcadDoc.Database.Clayer;
+                        ObjectId idLayerCross = AcadDoc.Database.Clayer;
                         if (!String.IsNullOrEmpty(pLayer_SegLine.Trim())) {
                             AcDB = AcadDoc.Database;
-                            ObjectId idLayer2 = CBoxToolsCAD.createLayer(ref Trans1, ref AcDB, pLayer_SegLine.Trim());
-                            if (idLayer2.IsValid) {
-                                idLayer3 = idLayer2;
+                            ObjectId idLayerSeg = CBoxToolsCAD.createLayer(ref Trans1, ref AcDB, pLayer_SegLine.Trim());
+                            if (idLayerSeg.IsValid) {
+                                idLayerCross = idLayerSeg;
                             }
                         }
                         // EndParam of a polyline counts its vertices as whole parameters, so each
-                        // eI step from 0 to EndParam-1 walks one segment; a closed polyline adds
-                        // its closing segment the same way. A fractional EndParam, as on a
+                        // dParam step from 0 to EndParam-1 walks one segment; a closed polyline
+                        // adds its closing segment the same way. A fractional EndParam, as on a
                         // spline-like curve, would leave the remainder unvisited.
-                        double dSegLineLen = (cvOriginMA.EndParam - 1);
-                        for (double eI = 0; eI <= dSegLineLen; eI++) {
-                            double dThisSegLen = (cvOriginMA.GetDistanceAtParameter(eI + 1) - cvOriginMA.GetDistanceAtParameter(eI));
+                        double dLastSegParam = (cvOriginMA.EndParam - 1);
+                        for (double dParam = 0; dParam <= dLastSegParam; dParam++) {
+                            double dThisSegLen = (cvOriginMA.GetDistanceAtParameter(dParam + 1) - cvOriginMA.GetDistanceAtParameter(dParam));
                             // Round the segment length to a whole number of lids, e.g. 2.3 / 0.5 =
                             // 4.6 gives 5 lids of 0.46 each. A segment shorter than half of
                             // SegDist rounds to 0, the step becomes infinity and the while loop
@@ -346,21 +346,21 @@ namespace TORTERIO.CBox {
                                 // GetPointAtDist takes the distance from the curve start, so the
                                 // offset inside this segment is added to the distance at the
                                 // segment's first vertex.
-                                Point3d p1 = cvOriginMA.GetPointAtDist(dI + cvOriginMA.GetDistanceAtParameter(eI));
+                                Point3d p1 = cvOriginMA.GetPointAtDist(dI + cvOriginMA.GetDistanceAtParameter(dParam));
                                 // The tangent angle is measured in the world XY plane, so the
                                 // cross lines run square to the path only for curves lying in or
                                 // parallel to that plane.
-                                double d1 = cvOriginMA.GetFirstDerivative(p1).AngleOnPlane(new Plane());
+                                double dAngle = cvOriginMA.GetFirstDerivative(p1).AngleOnPlane(new Plane());
                                 // Both ends are half the width from the middle path, so each cross
                                 // line spans exactly from edge to edge, e.g. width 0.2 gives
                                 // points 0.1 to either side.
-                                Point3d pA = CBoxToolsCAD.PolarPoint3D(p1, d1 + 0.5 * Math.PI, pWidth / 2);
-                                Point3d pB = CBoxToolsCAD.PolarPoint3D(p1, d1 - 0.5 * Math.PI, pWidth / 2);
-                                Line ln12 = new Line(pA, pB);
-                                ln12.LayerId = idLayer3;
+                                Point3d pA = CBoxToolsCAD.PolarPoint3D(p1, dAngle + 0.5 * Math.PI, pWidth / 2);
+                                Point3d pB = CBoxToolsCAD.PolarPoint3D(p1, dAngle - 0.5 * Math.PI, pWidth / 2);
+                                Line lnCross = new Line(pA, pB);
+                                lnCross.LayerId = idLayerCross;
                                 // add this new objects to the btr
-                                btr.AppendEntity(ln12);
-                                Trans1.AddNewlyCreatedDBObject(ln12, true);
+                                btr.AppendEntity(lnCross);
+                                Trans1.AddNewlyCreatedDBObject(lnCross, true);
                                 dI = (dI + dThisSegStep);
                             }
                         }
