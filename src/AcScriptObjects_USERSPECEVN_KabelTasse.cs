@@ -205,7 +205,7 @@ namespace TORTERIO.CBox {
                         // several pieces or gives none, the command stops and nothing is
                         // committed.
                         DBObjectCollection dbObjCol = cvLine.GetOffsetCurves(dOffset);
-                        if (((dbObjCol) != null) && (dbObjCol.Count == 1)) {
+                        if ((dbObjCol != null) && (dbObjCol.Count == 1)) {
                             // offset curve should work
                             cvOffsetPlus = (Curve)dbObjCol[0];
                             // add this new objects to the btr
@@ -233,12 +233,12 @@ namespace TORTERIO.CBox {
                     }
                     if (bRet) {
                         // if the offset width is supposed to be symmetrical (C), the first offset must be afterwards offsetted the other way around
-                        if (("C" == pOffsetType)) {
+                        if ("C" == pOffsetType) {
                             // The second edge for C is the mirror offset of the base line itself,
                             // not of the first edge, so both edges stay at half the width from the
                             // middle.
                             DBObjectCollection dbObjCol = cvLine.GetOffsetCurves(-1 * dOffset);
-                            if (((dbObjCol) != null) && (dbObjCol.Count == 1)) {
+                            if ((dbObjCol != null) && (dbObjCol.Count == 1)) {
                                 // offset curve should work
                                 cvOffsetMinus = (Curve)dbObjCol[0];
                                 btr.AppendEntity(cvOffsetMinus);
@@ -263,7 +263,7 @@ namespace TORTERIO.CBox {
                     }
                     // make sure the base line is available as well, regardless whether centered or not
                     if (bRet) {
-                        if (("C" == pOffsetType)) {
+                        if ("C" == pOffsetType) {
                             // For C the picked polyline itself is the middle, so it is used
                             // directly and needs no extra offset.
                             cvOriginMA = cvLine;
@@ -273,7 +273,7 @@ namespace TORTERIO.CBox {
                             // It is only used for placing cross lines and is never added to the
                             // drawing, so it is disposed once they are drawn.
                             DBObjectCollection dbObjCol = cvLine.GetOffsetCurves(0.5 * dOffset);
-                            if (((dbObjCol) != null) && (dbObjCol.Count == 1)) {
+                            if ((dbObjCol != null) && (dbObjCol.Count == 1)) {
                                 cvOriginMA = (Curve)dbObjCol[0];
                             } else {
                                 // offset of curve failed
@@ -293,7 +293,7 @@ namespace TORTERIO.CBox {
                         // Without a second edge the tray is closed between the picked line and its
                         // offset; with C it is closed between the two edges, since the picked line
                         // is then the middle.
-                        if ((cvOffsetMinus == null)) {
+                        if (cvOffsetMinus == null) {
                             // there is no minus...or the base line was the centerline
                             ln1 = new Line(cvLine.StartPoint, cvOffsetPlus.StartPoint);
                             ln2 = new Line(cvLine.EndPoint, cvOffsetPlus.EndPoint);
@@ -336,8 +336,8 @@ namespace TORTERIO.CBox {
                             // 4.6 gives 5 lids of 0.46 each. A segment shorter than half of
                             // SegDist rounds to 0, the step becomes infinity and the while loop
                             // below draws nothing for it.
-                            int nSegs = Convert.ToInt32(Math.Round(Math.Round((dThisSegLen / pSegDist), 0)));
-                            double dThisSegStep = (Convert.ToDouble(dThisSegLen) / Convert.ToDouble(nSegs));
+                            int nSegs = Convert.ToInt32(Math.Round(dThisSegLen / pSegDist));
+                            double dThisSegStep = dThisSegLen / nSegs;
                             double dI = dThisSegStep;
                             // Stopping half a step before the end keeps a cross line off the
                             // segment end even when the steps add up to just under its length, so
@@ -410,9 +410,9 @@ namespace TORTERIO.CBox {
                 if ((!String.IsNullOrEmpty(value.Trim())) && (value.Trim().IndexOfAny(CBoxToolsCAD.CBoxConstants.DisallowedCharForNAMES.ToCharArray()) >= 0)) {
                     // invalid char eventually
                     if (CBoxBase.LanguageCodeShort.ToUpper().StartsWith("DE")) {
-                        Microsoft.VisualBasic.Interaction.MsgBox(("Ungültige Zeichen in Layername (nicht gültig sind: '" + CBoxToolsCAD.CBoxConstants.DisallowedCharForNAMES + ")"));
+                        Microsoft.VisualBasic.Interaction.MsgBox("Ungültige Zeichen in Layername (nicht gültig sind: '" + CBoxToolsCAD.CBoxConstants.DisallowedCharForNAMES + ")");
                     } else {
-                        Microsoft.VisualBasic.Interaction.MsgBox(("Invalid character in layername (not valid: '" + CBoxToolsCAD.CBoxConstants.DisallowedCharForNAMES + ")"));
+                        Microsoft.VisualBasic.Interaction.MsgBox("Invalid character in layername (not valid: '" + CBoxToolsCAD.CBoxConstants.DisallowedCharForNAMES + ")");
                     }
                 } else {
                     pLayer_PLine2 = value.Trim();
@@ -432,9 +432,9 @@ namespace TORTERIO.CBox {
                 if ((!String.IsNullOrEmpty(value.Trim())) && (value.Trim().IndexOfAny(CBoxToolsCAD.CBoxConstants.DisallowedCharForNAMES.ToCharArray()) >= 0)) {
                     // invalid char eventually
                     if (CBoxBase.LanguageCodeShort.ToUpper().StartsWith("DE")) {
-                        Microsoft.VisualBasic.Interaction.MsgBox(("Ungültige Zeichen in Layername (nicht gültig sind: '" + CBoxToolsCAD.CBoxConstants.DisallowedCharForNAMES + ")"));
+                        Microsoft.VisualBasic.Interaction.MsgBox("Ungültige Zeichen in Layername (nicht gültig sind: '" + CBoxToolsCAD.CBoxConstants.DisallowedCharForNAMES + ")");
                     } else {
-                        Microsoft.VisualBasic.Interaction.MsgBox(("Invalid character in layername (not valid: '" + CBoxToolsCAD.CBoxConstants.DisallowedCharForNAMES + ")"));
+                        Microsoft.VisualBasic.Interaction.MsgBox("Invalid character in layername (not valid: '" + CBoxToolsCAD.CBoxConstants.DisallowedCharForNAMES + ")");
                     }
                 } else {
                     pLayer_SegLine = value.Trim();
@@ -453,9 +453,9 @@ namespace TORTERIO.CBox {
                 // and as the length of each cross line.
                 if (value <= 0) {
                     if (CBoxBase.LanguageCodeShort.ToUpper().StartsWith("DE")) {
-                        Microsoft.VisualBasic.Interaction.MsgBox(("Wert 'Width of Tray' (Breite der Tasse) muss > 0.0 sein"));
+                        Microsoft.VisualBasic.Interaction.MsgBox("Wert 'Width of Tray' (Breite der Tasse) muss > 0.0 sein");
                     } else {
-                        Microsoft.VisualBasic.Interaction.MsgBox(("Value 'Width of Tray' has to be > 0.0"));
+                        Microsoft.VisualBasic.Interaction.MsgBox("Value 'Width of Tray' has to be > 0.0");
                     }
                 } else {
                     pWidth = value;
@@ -475,9 +475,9 @@ namespace TORTERIO.CBox {
                 // count the lids.
                 if (value <= 0) {
                     if (CBoxBase.LanguageCodeShort.ToUpper().StartsWith("DE")) {
-                        Microsoft.VisualBasic.Interaction.MsgBox(("Wert 'Segmentation Distance' (symbolische Länge der Deckel) muss > 0.0 sein"));
+                        Microsoft.VisualBasic.Interaction.MsgBox("Wert 'Segmentation Distance' (symbolische Länge der Deckel) muss > 0.0 sein");
                     } else {
-                        Microsoft.VisualBasic.Interaction.MsgBox(("Value 'Segmentation Distance' has to be > 0.0"));
+                        Microsoft.VisualBasic.Interaction.MsgBox("Value 'Segmentation Distance' has to be > 0.0");
                     }
                 } else {
                     pSegDist = value;
