@@ -179,11 +179,10 @@ namespace TORTERIO.CBox {
                     // layer.
                     Curve cvLine = (Curve)Trans1.GetObject(idPLine, OpenMode.ForRead);
                     double dOffset = pWidth;
-                    string sOffsetType = pOffsetType;
                     // The sign of the offset decides the side: for GetOffsetCurves a negative
                     // distance goes to the other side. For C each side gets half the width, so the
                     // two edges together span the full width. Unknown values are handled like R.
-                    switch (sOffsetType) {
+                    switch (pOffsetType) {
                         case "L":
                             dOffset = -1 * pWidth;
                             break;
@@ -504,7 +503,6 @@ namespace TORTERIO.CBox {
             private string[] pValuesToUse = null;
             private string[] pValuesToShowDE = null;
             private string[] pValuesToShowEN = null;
-            private Microsoft.VisualBasic.Collection pColl = null;
 
             public AcOffsetTypeConverter() {
                 pValuesToUse = new string[] {
@@ -548,8 +546,6 @@ namespace TORTERIO.CBox {
             /// </summary>
             public override object ConvertFrom(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value) {
                 string sRet = "";
-                bool bP_Found = false;
-        
                 string[] pValuesToShow = pValuesToShowEN;
                 if (CBoxBase.LanguageCodeShort.ToUpper().StartsWith("DE")) {
                     pValuesToShow = pValuesToShowDE;
@@ -557,7 +553,6 @@ namespace TORTERIO.CBox {
                 for (int i = 0; i <= pValuesToUse.GetUpperBound(0); i++) {
                     if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(pValuesToShow[i], Microsoft.VisualBasic.CompilerServices.Conversions.ToString(value), false) == 0) {
                         sRet = pValuesToUse[i];
-                        bP_Found = true;
                         break;
                     }
                 }
@@ -570,8 +565,6 @@ namespace TORTERIO.CBox {
             public override object ConvertTo(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, System.Type destinationType) {
                 // all this is just eye-wash ... but it works =-)
                 string sRet = "LL";
-                bool bP_Found = false;
-
                 for (int i = 0; i <= pValuesToUse.GetUpperBound(0); i++) {
                     if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(pValuesToUse[i], Microsoft.VisualBasic.CompilerServices.Conversions.ToString(value), false) == 0) {
                         if (CBoxBase.LanguageCodeShort.ToUpper().StartsWith("DE")) {
@@ -579,7 +572,6 @@ namespace TORTERIO.CBox {
                         } else {
                             sRet = pValuesToShowEN[i];
                         }
-                        bP_Found = true;
                         break;
                     }
                 }
