@@ -551,7 +551,7 @@ namespace TORTERIO.CBox {
                     pValuesToShow = pValuesToShowDE;
                 }
                 for (int i = 0; i <= pValuesToUse.GetUpperBound(0); i++) {
-                    if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(pValuesToShow[i], Microsoft.VisualBasic.CompilerServices.Conversions.ToString(value), false) == 0) {
+                    if (pValuesToShow[i] == Convert.ToString(value)) {
                         sRet = pValuesToUse[i];
                         break;
                     }
@@ -566,7 +566,7 @@ namespace TORTERIO.CBox {
                 // all this is just eye-wash ... but it works =-)
                 string sRet = "LL";
                 for (int i = 0; i <= pValuesToUse.GetUpperBound(0); i++) {
-                    if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(pValuesToUse[i], Microsoft.VisualBasic.CompilerServices.Conversions.ToString(value), false) == 0) {
+                    if (pValuesToUse[i] == Convert.ToString(value)) {
                         if (CBoxBase.LanguageCodeShort.ToUpper().StartsWith("DE")) {
                             sRet = pValuesToShowDE[i];
                         } else {
