@@ -546,12 +546,12 @@ namespace TORTERIO.CBox {
             /// </summary>
             public override object ConvertFrom(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value) {
                 string sRet = "";
-                string[] pValuesToShow = pValuesToShowEN;
+                string[] sValuesToShow = pValuesToShowEN;
                 if (CBoxBase.LanguageCodeShort.ToUpper().StartsWith("DE")) {
-                    pValuesToShow = pValuesToShowDE;
+                    sValuesToShow = pValuesToShowDE;
                 }
                 for (int i = 0; i <= pValuesToUse.GetUpperBound(0); i++) {
-                    if (pValuesToShow[i] == Convert.ToString(value)) {
+                    if (sValuesToShow[i] == Convert.ToString(value)) {
                         sRet = pValuesToUse[i];
                         break;
                     }
